@@ -43,8 +43,6 @@ namespace Traps.Source
 			this.DeletePeds.Clear();
 			lock (GVars.traps)
 			{
-				// RemoveAt shifts later traps down and i still advances, so a trap right after a
-				// removed one is checked only on the next tick.
 				for (int i = 0; i < GVars.traps.Count; i++)
 				{
 					if (GVars.traps[i] != null)
@@ -55,7 +53,7 @@ namespace Traps.Source
 							// Waiting one frame lets the object deletions take effect before the
 							// trap is dropped from the list.
 							base.Wait(1);
-							GVars.traps.RemoveAt(i);
+							GVars.traps.RemoveAt(i--);
 						}
 					}
 				}
