@@ -19,7 +19,7 @@ namespace GTA
 			this.CurrentRoom = new Room();
 		}
 		public Vector3 Position { get; set; }
-		public Room CurrentRoom { get; set; }
+		public Room CurrentRoom { get; private set; }
 		public bool AlwaysDiesOnLowHealth { get; set; }
 		public bool BlockGestures { get; set; }
 		public bool BlockPermanentEvents { get; set; }

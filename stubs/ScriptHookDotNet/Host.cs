@@ -9,7 +9,7 @@ namespace GTA
 	public static class Host
 	{
 		public const int FrameMs = 10;
-		public static int Time;
+		internal static int Time;
 		public static List<Ped> Peds;
 		public static List<Object> Objects;
 		public static Player Player;
