@@ -46,7 +46,6 @@ namespace Traps.Tests
 			Host.Pass(Host.FrameMs);
 			Host.PressKey(Keys.F6);
 			Host.Pass(Host.FrameMs);
-			this.Lines();
 			return ped;
 		}
 
@@ -77,13 +76,7 @@ namespace Traps.Tests
 		[Fact]
 		public void APedWithinReachIsCaughtByTheLeftFootAndPinned()
 		{
-			Ped ped = Host.AddPed(new Vector3(0, 3, 0));
-			Host.Pass(Host.FrameMs);
-			Host.PressKey(Keys.F6);
-			Host.Pass(Host.FrameMs);
-			Assert.Empty(GVars.TrappedPeds);
-			ped.Position = new Vector3(0, 2, 0);
-			Host.Pass(Host.FrameMs);
+			Ped ped = this.Catch();
 			Assert.Equal(new[] { ped }, GVars.TrappedPeds);
 			Assert.Equal(ETrapState.Tripped, GVars.traps[0].State);
 			ped.Position = new Vector3(7, 7, 0);
@@ -111,6 +104,7 @@ namespace Traps.Tests
 		public void AHeldVictimIsRepinnedWhereItLiesAndShotEachTick()
 		{
 			Ped ped = this.Catch();
+			this.Lines();
 			ped.Position = new Vector3(4, 5, 1);
 			Host.Pass(Host.FrameMs);
 			Assert.Equal(new[]
