@@ -106,6 +106,7 @@ namespace Traps.Source
 		/// </summary>
 		public void Delete()
 		{
+			this.timer.Stop();
 			this.obj.Delete();
 			this.obj2.Delete();
 			this.obj3.Delete();
@@ -177,7 +178,7 @@ namespace Traps.Source
 								// degrees about Z, so the closed trap looks open.
 								this.obj2.Rotation = new Vector3(0, 0, this.obj.Rotation.Z + 180f);
 							}
-							for (int i = 0; i < GVars.AllPeds.Length; i++)
+							for (int i = 0; this.state != ETrapState.Abandon && i < GVars.AllPeds.Length; i++)
 							{
 								if (!(GVars.AllPeds[i] == null) && GVars.AllPeds[i].Exists() && GVars.AllPeds[i].isAlive)
 								{
@@ -480,10 +481,10 @@ namespace Traps.Source
 													this.victim.SayAmbientSpeech("sh*t");
 													this.victim.AlwaysDiesOnLowHealth = true;
 													this.victim.ForceRagdoll(3000, true);
-													// The force is the vector from origin to the foot,
+													// The force is the vector from the foot to origin,
 													// so its size grows with how far the victim strayed,
-													// e.g. 2 units away gives a push of 2.
-													this.victim.ApplyForce(Vector3.Multiply(Vector3.Subtract(this.victim.GetBonePosition(Bone.SKEL_L_Foot).ToGround(), this.origin), 1.0f));
+													// e.g. 2 units away gives a pull of 2.
+													this.victim.ApplyForce(Vector3.Multiply(Vector3.Subtract(this.origin, this.victim.GetBonePosition(Bone.SKEL_L_Foot).ToGround()), 1.0f));
 													Function.Call("FIRE_SINGLE_BULLET", new Parameter[]
 												    {
 												        this.victim.GetBonePosition(Bone.SKEL_L_Foot).X,

@@ -174,7 +174,7 @@ namespace Traps.Tests
 			Host.Pass(Host.FrameMs);
 			lines = this.Lines();
 			Assert.Contains("ped 1 ragdoll 3000 True", lines);
-			Assert.Contains("ped 1 force (2, 0, -0.1)", lines);
+			Assert.Contains("ped 1 force (-2, 0, 0.1)", lines);
 			Assert.Contains("FIRE_SINGLE_BULLET 2 5 0.3 2 5 0 1", lines);
 		}
 	}

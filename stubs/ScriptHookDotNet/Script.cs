@@ -31,6 +31,10 @@ namespace GTA
 		}
 		public int Interval { get; set; }
 		public event EventHandler Tick;
+		public void Stop()
+		{
+			Host.Timers.Remove(this);
+		}
 		internal void Frame()
 		{
 			if (Host.Time - this.lastTick >= this.Interval && this.Tick != null)
