@@ -68,7 +68,6 @@ namespace Traps.Source
 		}
 		void PlaceTrap()
 		{
-			Vector3 position = base.Player.Character.Position;
 			lock (GVars.traps)
 			{
 				// New traps are refused once MaxTraps are live, not replaced.
