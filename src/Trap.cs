@@ -28,9 +28,9 @@ namespace Traps.Source
 		/// </summary>
 		Timer timer;
 		Vector3 origin = new GTA.Vector3();
-		GTA.Object obj;
-		GTA.Object obj2;
-		GTA.Object obj3;
+		GTA.Object firstJaw;
+		GTA.Object secondJaw;
+		GTA.Object trapBase;
 		ETrapState state;
 		ETrapStyle style;
 		Ped victim = null;
@@ -57,40 +57,40 @@ namespace Traps.Source
 			do
 			{
 				i = 0;
-				this.obj = World.CreateObject(new Model("EC_TRAP"), position);
-				while (!Game.Exists(this.obj) && i <= 30)
+				this.firstJaw = World.CreateObject(new Model("EC_TRAP"), position);
+				while (!Game.Exists(this.firstJaw) && i <= 30)
 				{
 					Game.WaitInCurrentScript(0);
 					i++;
 				}
 			}
-			while (!Game.Exists(this.obj));
+			while (!Game.Exists(this.firstJaw));
 			do
 			{
 				i = 0;
-				this.obj2 = World.CreateObject(new Model("EC_TRAP"), position);
-				while (!Game.Exists(this.obj2) && i <= 30)
+				this.secondJaw = World.CreateObject(new Model("EC_TRAP"), position);
+				while (!Game.Exists(this.secondJaw) && i <= 30)
 				{
 					Game.WaitInCurrentScript(0);
 					i++;
 				}
 			}
-			while (!Game.Exists(this.obj2));
+			while (!Game.Exists(this.secondJaw));
 			do
 			{
 				i = 0;
-				this.obj3 = World.CreateObject(new Model("EC_TRAPBASE"), position);
-				while (!Game.Exists(this.obj3) && i <= 30)
+				this.trapBase = World.CreateObject(new Model("EC_TRAPBASE"), position);
+				while (!Game.Exists(this.trapBase) && i <= 30)
 				{
 					Game.WaitInCurrentScript(0);
 					i++;
 				}
 			}
-			while (!Game.Exists(this.obj3));
+			while (!Game.Exists(this.trapBase));
 			// All three parts take the player's room so they render indoors as well.
-			this.obj.CurrentRoom = this.room;
-			this.obj2.CurrentRoom = this.room;
-			this.obj3.CurrentRoom = this.room;
+			this.firstJaw.CurrentRoom = this.room;
+			this.secondJaw.CurrentRoom = this.room;
+			this.trapBase.CurrentRoom = this.room;
 		}
 
 		public ETrapState State
@@ -107,9 +107,9 @@ namespace Traps.Source
 		public void Delete()
 		{
 			this.timer.Stop();
-			this.obj.Delete();
-			this.obj2.Delete();
-			this.obj3.Delete();
+			this.firstJaw.Delete();
+			this.secondJaw.Delete();
+			this.trapBase.Delete();
 			if (GVars.TrappedPeds.Contains(this.victim))
 			{
 				GVars.TrappedPeds.Remove(this.victim);
@@ -122,7 +122,7 @@ namespace Traps.Source
 		void timer_Tick(object sender, EventArgs e)
 		{
 			// A trap whose main object is gone can do nothing more, so it is marked for removal.
-			if (this.obj == null || !this.obj.Exists())
+			if (this.firstJaw == null || !this.firstJaw.Exists())
 			{
 				this.state = ETrapState.Abandon;
 			}
@@ -145,7 +145,7 @@ namespace Traps.Source
 				{
 					// State is checked again inside the lock, since it may have changed between
 					// the outer check and taking the lock.
-					lock (this.obj)
+					lock (this.firstJaw)
 					{
 						if (this.state != ETrapState.Abandon)
 						{
@@ -168,7 +168,7 @@ namespace Traps.Source
 							}
 							// Traps more than 100 units from the player are cleared to keep the
 							// trap count within MaxTraps.
-							if (GVars.PlayerPed.Position.DistanceTo(this.obj.Position) > 100f)
+							if (GVars.PlayerPed.Position.DistanceTo(this.firstJaw.Position) > 100f)
 							{
 								this.state = ETrapState.Abandon;
 							}
@@ -176,7 +176,7 @@ namespace Traps.Source
 							{
 								// While armed, the second jaw is kept facing the first, turned 180
 								// degrees about Z, so the closed trap looks open.
-								this.obj2.Rotation = new Vector3(0, 0, this.obj.Rotation.Z + 180f);
+								this.secondJaw.Rotation = new Vector3(0, 0, this.firstJaw.Rotation.Z + 180f);
 							}
 							for (int i = 0; this.state != ETrapState.Abandon && i < GVars.AllPeds.Length; i++)
 							{
@@ -184,7 +184,7 @@ namespace Traps.Source
 								{
 									// The player, peds in vehicles and anyone farther than
 									// ProximityMaxDistance never trip the trap.
-									if (GVars.AllPeds[i] == GVars.PlayerPed || GVars.AllPeds[i].isInVehicle() || !(this.obj.Position.DistanceTo(GVars.AllPeds[i].Position) <= GParams.ProximityMaxDistance))
+									if (GVars.AllPeds[i] == GVars.PlayerPed || GVars.AllPeds[i].isInVehicle() || !(this.firstJaw.Position.DistanceTo(GVars.AllPeds[i].Position) <= GParams.ProximityMaxDistance))
 									{
 										continue;
 									}
@@ -204,9 +204,9 @@ namespace Traps.Source
 											// The three parts attach to the left foot with the
 											// same offset, differing only in rotation, so together
 											// they form the closed trap.
-											this.obj.AttachToPed(this.victim, Bone.SKEL_L_Foot, new GTA.Vector3(0.55f, 0, 0), new Vector3(0, -Helper.DegreeToRadian(30), 0));
-											this.obj2.AttachToPed(this.victim, Bone.SKEL_L_Foot, new GTA.Vector3(0.55f, 0, 0), new Vector3(Helper.DegreeToRadian(180), Helper.DegreeToRadian(30), 0));
-											this.obj3.AttachToPed(this.victim, Bone.SKEL_L_Foot, new GTA.Vector3(0.55f, 0, 0), new Vector3(0, Helper.DegreeToRadian(270), 0));
+											this.firstJaw.AttachToPed(this.victim, Bone.SKEL_L_Foot, new GTA.Vector3(0.55f, 0, 0), new Vector3(0, -Helper.DegreeToRadian(30), 0));
+											this.secondJaw.AttachToPed(this.victim, Bone.SKEL_L_Foot, new GTA.Vector3(0.55f, 0, 0), new Vector3(Helper.DegreeToRadian(180), Helper.DegreeToRadian(30), 0));
+											this.trapBase.AttachToPed(this.victim, Bone.SKEL_L_Foot, new GTA.Vector3(0.55f, 0, 0), new Vector3(0, Helper.DegreeToRadian(270), 0));
 											this.victim.SayAmbientSpeech("Shot_In_Leg");
 											// These flags stop the victim from shrugging off the
 											// injury or reacting to other events while held.
@@ -223,7 +223,7 @@ namespace Traps.Source
 												    {
 												        -1,
 												        "COLLISIONS_COLLISIONS_AIRCON_VENT_3",
-												        this.obj
+												        this.firstJaw
 												    });
 													break;
 												case 1:
@@ -231,7 +231,7 @@ namespace Traps.Source
 												    {
 												        -1,
 												        "COLLISIONS_COLLISIONS_PHONE_BOOTH_COLLISION_1",
-												        this.obj
+												        this.firstJaw
 												    });
 													break;
 												case 2:
@@ -239,7 +239,7 @@ namespace Traps.Source
 												    {
 												        -1,
 												        "COLLISIONS_COLLISIONS_SIGNPOST_COLLISION_1",
-												        this.obj
+												        this.firstJaw
 												    });
 													break;
 											}
@@ -250,7 +250,7 @@ namespace Traps.Source
 												    {
 												        -1,
 												        "COLLISIONS_COLLISIONS_BLOOD_FLOW_5",
-												        this.obj
+												        this.firstJaw
 												    });
 													break;
 												case 1:
@@ -258,7 +258,7 @@ namespace Traps.Source
 												    {
 												        -1,
 												        "COLLISIONS_COLLISIONS_BLOOD_START_3",
-												        this.obj
+												        this.firstJaw
 												    });
 													break;
 												case 2:
@@ -266,7 +266,7 @@ namespace Traps.Source
 												    {
 												        -1,
 												        "COLLISIONS_HUMAN_BULLET_IMPACT_HEADSHOT_2",
-												        this.obj
+												        this.firstJaw
 												    });
 													break;
 											}
@@ -441,7 +441,7 @@ namespace Traps.Source
 												        {
 												            -1,
 												            "RESIDENT_COLLISIONS_HEADSHOT_BLOODBUBBLE_04",
-												            this.obj
+												            this.firstJaw
 												        });
 														break;
 													case 1:
@@ -449,7 +449,7 @@ namespace Traps.Source
 												        {
 												            -1,
 												            "COLLISIONS_COLLISIONS_BLOOD_START_1",
-												            this.obj
+												            this.firstJaw
 												        });
 														break;
 													case 2:
@@ -457,7 +457,7 @@ namespace Traps.Source
 												        {
 												            -1,
 												            "COLLISIONS_COLLISIONS_BLOOD_FLOW_4",
-												            this.obj
+												            this.firstJaw
 												        });
 														break;
 													case 3:
@@ -465,7 +465,7 @@ namespace Traps.Source
 												        {
 												            -1,
 												            "COLLISIONS_COLLISIONS_BLOOD_FLOW_6",
-												            this.obj
+												            this.firstJaw
 												        });
 														break;
 												}
@@ -502,7 +502,7 @@ namespace Traps.Source
 												            {
 												                -1,
 												                "RESIDENT_COLLISIONS_HEADSHOT_BLOODBUBBLE_04",
-												                this.obj
+												                this.firstJaw
 												            });
 															break;
 														case 1:
@@ -510,7 +510,7 @@ namespace Traps.Source
 												            {
 												                -1,
 												                "COLLISIONS_COLLISIONS_BLOOD_START_1",
-												                this.obj
+												                this.firstJaw
 												            });
 															break;
 														case 2:
@@ -518,7 +518,7 @@ namespace Traps.Source
 												            {
 												                -1,
 												                "COLLISIONS_COLLISIONS_BLOOD_FLOW_4",
-												                this.obj
+												                this.firstJaw
 												            });
 															break;
 														case 3:
@@ -526,7 +526,7 @@ namespace Traps.Source
 												            {
 												                -1,
 												                "COLLISIONS_COLLISIONS_BLOOD_FLOW_6",
-												                this.obj
+												                this.firstJaw
 												            });
 															break;
 													}
